@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using Crownwood.DotNetMagic.Controls;
 using OutlookSyncback.Controls;
 using OutlookSyncback.Core;
 using OutlookSyncback.Properties;
