@@ -262,8 +262,8 @@ namespace OutlookSyncback.Core
                         }
 
                         // Recursion runs after this level's copy, so the children are looked up
-                        // inside the newly created folders.
-                        node.FullBackupOrRestore(folderUSB, folderPC, rule, trashNodesList);
+                        // inside the newly created folders. The children get a list of their own.
+                        node.FullBackupOrRestore(folderUSB, folderPC, rule, new List<OutlookTreeNode>());
                         if (folderPC != null)
                         {
                             Marshal.ReleaseComObject(folderPC);
@@ -723,13 +723,14 @@ namespace OutlookSyncback.Core
             {
                 foreach (OutlookTreeNode node in _childNodes)
                 {
-                    // This drops nodes that exist only in the backup: not the root, no PC folder,
-                    // and no counted drive items. Removal happens after the loop.
+                    // The subtree is unloaded first, with a list of its own, so the drive count is
+                    // cleared. This drops nodes that exist only in the backup: not the root, no PC
+                    // folder, and no counted drive items. Removal happens after the loop.
+                    node.UnloadBackupFromTree(new List<OutlookTreeNode>());
                     if (node._default == false && node._countUSB <= 0 && node._countPC == -1)
                     {
                         deleteList.Add(node);
                     }
-                    node.UnloadBackupFromTree(deleteList);
                 }
                 foreach (OutlookTreeNode node in deleteList)
                 {
