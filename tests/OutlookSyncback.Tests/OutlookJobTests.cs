@@ -13,12 +13,7 @@ namespace OutlookSyncback.Tests
     /// </summary>
     public class OutlookJobTests
     {
-        private static readonly string Sample = File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(OutlookJobTests).Assembly.Location), "sample-store.xml"));
-
-        private static string PcStore
-        {
-            get { return Path.Combine(Path.GetTempPath(), "syncback-test-store.xml"); }
-        }
+        private static readonly string PcStore = TestProgram.PcStore;
 
         private static string BackupFile(string name)
         {
@@ -28,7 +23,7 @@ namespace OutlookSyncback.Tests
         [Fact]
         public void TheTreeShowsTheStoresFoldersWithCountsAndSizes()
         {
-            OutlookManager manager = TestProgram.StartWithTree(Sample);
+            OutlookManager manager = TestProgram.StartWithTree(TestProgram.Sample);
 
             Assert.Equal(new[] { "Inbox", "Sent Items", "Deleted Items", "Drafts", "Calendar", "Contacts", "Tasks", "Notes", "Journal" },
                 manager.Root.ChildNodes.Select(node => node.DisplayName));
@@ -45,7 +40,7 @@ namespace OutlookSyncback.Tests
         [Fact]
         public void AFullBackupHoldsEveryFolderAndItem()
         {
-            OutlookManager manager = TestProgram.StartWithTree(Sample);
+            OutlookManager manager = TestProgram.StartWithTree(TestProgram.Sample);
 
             TestProgram.FullBackup(manager, "full");
 
@@ -145,7 +140,7 @@ namespace OutlookSyncback.Tests
         [Fact]
         public void SynchronizingWithNoBackupLoadedCreatesOneFromTheCheckedFolders()
         {
-            OutlookManager manager = TestProgram.StartWithTree(Sample);
+            OutlookManager manager = TestProgram.StartWithTree(TestProgram.Sample);
             OutlookTreeNode notes = TestProgram.Node(manager, "Notes");
             notes.IsChecked = true;
             notes.SyncRule = SyncRule.USBInc();
@@ -181,9 +176,9 @@ namespace OutlookSyncback.Tests
         [Fact]
         public void RemovingABackupDeletesItsFolder()
         {
-            OutlookManager manager = TestProgram.StartWithTree(Sample);
-            TestProgram.WriteBackup("one", Sample);
-            TestProgram.WriteBackup("two", Sample);
+            OutlookManager manager = TestProgram.StartWithTree(TestProgram.Sample);
+            TestProgram.WriteBackup("one", TestProgram.Sample);
+            TestProgram.WriteBackup("two", TestProgram.Sample);
 
             manager.DeleteBackup("one");
 
@@ -194,7 +189,7 @@ namespace OutlookSyncback.Tests
         [Fact]
         public void AnEncryptedBackupLoadsSynchronizesAndIsReplacedUnderItsName()
         {
-            OutlookManager manager = TestProgram.StartWithTree(Sample);
+            OutlookManager manager = TestProgram.StartWithTree(TestProgram.Sample);
             SyncbackApplication.ToggleEncryption();
             TestProgram.WriteBackup("enc", Store(Folder("Stale", 0)));
 

@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
@@ -22,6 +26,13 @@ namespace OutlookSyncback.Tests
     /// </summary>
     internal static class TestProgram
     {
+        internal static readonly string Sample = File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(TestProgram).Assembly.Location), "sample-store.xml"));
+
+        internal static string PcStore
+        {
+            get { return Path.Combine(Path.GetTempPath(), "syncback-test-store.xml"); }
+        }
+
         internal static string DataPath
         {
             get { return StartUpManager.GetCurrentPath(); }
@@ -33,7 +44,7 @@ namespace OutlookSyncback.Tests
         }
 
         /// <summary>
-        /// A fresh data folder and PC store, then LoadManagers; true when the start succeeded.
+        /// A fresh data folder and PC store (none when storeXml is null), then LoadManagers; true when the start succeeded.
         /// </summary>
         internal static bool Start(string storeXml)
         {
@@ -42,8 +53,12 @@ namespace OutlookSyncback.Tests
             {
                 Directory.Delete(DataPath, true);
             }
-            string store = Path.Combine(Path.GetTempPath(), "syncback-test-store.xml");
-            File.WriteAllText(store, storeXml);
+            string store = null;
+            if (storeXml != null)
+            {
+                store = PcStore;
+                File.WriteAllText(store, storeXml);
+            }
             Environment.SetEnvironmentVariable("OUTLOOK_STORE", store);
             return SyncbackApplication.LoadManagers();
         }
@@ -148,15 +163,67 @@ namespace OutlookSyncback.Tests
 
     internal static class Ui
     {
+        private static readonly BlockingCollection<Action> Work = new BlockingCollection<Action>();
+
+        static Ui()
+        {
+            // One thread for every window: Windows Forms delivers a window's messages to the thread
+            // that made it.
+            var thread = new Thread(() =>
+            {
+                foreach (Action action in Work.GetConsumingEnumerable())
+                {
+                    action();
+                }
+            }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+        }
+
+        /// <summary>
+        /// Runs action on the window thread and waits for it.
+        /// </summary>
+        internal static void Run(Action action)
+        {
+            ExceptionDispatchInfo error = null;
+            var done = new ManualResetEventSlim();
+            Work.Add(() =>
+            {
+                try
+                {
+                    action();
+                }
+                catch (Exception e)
+                {
+                    error = ExceptionDispatchInfo.Capture(e);
+                }
+                done.Set();
+            });
+            done.Wait();
+            if (error != null)
+            {
+                error.Throw();
+            }
+        }
+
+        /// <summary>
+        /// A mouse press at x, y on the control, as the user makes it.
+        /// </summary>
+        internal static void Press(Control control, int x, int y)
+        {
+            typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
+        }
+
         /// <summary>
         /// Runs the message loop until done says so.
         /// </summary>
-        internal static void Pump(Func<bool> done)
+        internal static void Pump(Func<bool> done, [CallerFilePath] string file = "", [CallerLineNumber] int line = 0)
         {
             DateTime end = DateTime.Now.AddSeconds(60);
             while (!done())
             {
-                Assert.True(DateTime.Now < end, "timed out");
+                Assert.True(DateTime.Now < end, "timed out at " + Path.GetFileName(file) + ":" + line);
                 Application.DoEvents();
                 Thread.Sleep(10);
             }
