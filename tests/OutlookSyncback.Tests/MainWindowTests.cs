@@ -63,7 +63,10 @@ namespace OutlookSyncback.Tests
         /// </summary>
         internal void ClearChecks()
         {
+            // A node passes a value down only when its own changes.
+            Manager.Root.IsChecked = true;
             Manager.Root.IsChecked = false;
+            Manager.Root.SyncRule = SyncRule.Both();
             Manager.Root.SyncRule = SyncRule.None();
         }
     }
