@@ -383,6 +383,7 @@ namespace OutlookSyncback.Core
                                     // The new folder takes its name and item type from the drive
                                     // copy.
                                     folderPC = ((IRDOFolder)parentPC).Folders.Add(folderUSB.Name, folderUSB.DefaultItemType);
+                                    node._countPC = 0;
                                 }
                             }
                         }
@@ -398,6 +399,7 @@ namespace OutlookSyncback.Core
                                 if (hasCheckedChilds)
                                 {
                                     folderUSB = ((IRDOFolder)parentUSB).Folders.Add(folderPC.Name, folderPC.DefaultItemType);
+                                    node._countUSB = 0;
                                 }
 
                             }

@@ -122,7 +122,7 @@ namespace OutlookSyncback.Tests
         public void AFolderOnOneSideOnlyIsCopiedToTheOtherByItsRule()
         {
             OutlookManager manager = TestProgram.StartWithTree(Store(Folder("Tasks", 3, Note("t1")), Folder("Inbox", 0)));
-            TestProgram.WriteBackup("b", Store(Folder("Inbox", 0), Folder("Archive", 0, Mail("c@x", "2025-01-01T10:00:00"))));
+            TestProgram.WriteBackup("b", Store(Folder("Inbox", 0), Folder("Archive", 0, Mail("c@x", "2025-01-01T10:00:00"), Folder("2024", 0, Mail("d@x", "2024-01-01T10:00:00")))));
             manager.LoadBackupInTree("b");
             foreach (var check in new[] { new { Path = "Tasks", Rule = SyncRule.USBInc() }, new { Path = "Archive", Rule = SyncRule.PCInc() } })
             {
@@ -134,23 +134,30 @@ namespace OutlookSyncback.Tests
 
             Assert.Equal(new[] { "t1" }, StoreXml.Items(BackupFile("b"), "Tasks"));
             Assert.Equal(new[] { "c@x" }, StoreXml.Items(PcStore, "Archive"));
-            Assert.Equal(1, TestProgram.Node(manager, "Archive").CountPC);
+            Assert.Equal(new[] { "d@x" }, StoreXml.Items(PcStore, "Archive/2024"));
+            Assert.Equal("2", TestProgram.Node(manager, "Archive").FullSizeStringPc);
         }
 
         [Fact]
         public void SynchronizingWithNoBackupLoadedCreatesOneFromTheCheckedFolders()
         {
             OutlookManager manager = TestProgram.StartWithTree(TestProgram.Sample);
-            OutlookTreeNode notes = TestProgram.Node(manager, "Notes");
-            notes.IsChecked = true;
-            notes.SyncRule = SyncRule.USBInc();
+            // Inbox is made on the device for its checked subfolder, then filled by its own rule.
+            foreach (string path in new[] { "Inbox", "Notes" })
+            {
+                TestProgram.Node(manager, path).IsChecked = true;
+                TestProgram.Node(manager, path).SyncRule = SyncRule.USBInc();
+            }
             manager.IsFullBackupOrRestore = false;
 
             manager.CreateNewBackup("new", SyncRule.None(), new DoWorkEventArgs(null));
 
             Assert.Equal(new[] { "Buy printer paper", "Call the bank" }, StoreXml.Items(BackupFile("new"), "Notes"));
-            Assert.Null(StoreXml.Items(BackupFile("new"), "Inbox"));
-            Assert.Equal(2, notes.CountUSB);
+            Assert.Equal(StoreXml.Items(PcStore, "Inbox/Projects"), StoreXml.Items(BackupFile("new"), "Inbox/Projects"));
+            Assert.Null(StoreXml.Items(BackupFile("new"), "Sent Items"));
+            Assert.Equal(2, TestProgram.Node(manager, "Notes").CountUSB);
+            Assert.Equal(3, TestProgram.Node(manager, "Inbox").CountUSB);
+            Assert.Equal("5", TestProgram.Node(manager, "Inbox").FullSizeStringUsb);
         }
 
         [Fact]
