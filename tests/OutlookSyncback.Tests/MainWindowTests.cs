@@ -195,10 +195,11 @@ namespace OutlookSyncback.Tests
                 _program.Button("buttonOutlook").PerformClick();
                 _program.Button("buttonFullBackup").PerformClick();
                 Ui.Pump(() => reached);
-                // The progress panel shows the percentage, the stage and the folder.
+                // The progress panel shows the percentage, the stage, the folder and the item.
                 Ui.Pump(() => Ui.Find<Label>(_program.Form, "labelProgress").Text.StartsWith("23%  Synchronizing..."));
                 Assert.True(Ui.Find<Panel>(_program.Form, "panelProgress").Visible);
                 Assert.Equal(@"\Sent Items", Ui.Find<Label>(_program.Form, "lblCurProcessedFolder").Text);
+                Assert.StartsWith(@"\", Ui.Find<Label>(_program.Form, "lblCurProcessedItem").Text);
                 Ui.Answer(DialogResult.Yes, () => _program.Button("btnCancel").PerformClick());
                 Ui.Pump(() => !_program.Manager.BackgroundWorker.IsBusy && _program.Button("buttonFullBackup").Enabled);
                 _program.Manager.CurrentFolderChanged -= holdAtSentItems;
