@@ -23,7 +23,7 @@ namespace Redemption
         /// </summary>
         internal static StoreFile Open(string path, string displayName)
         {
-            var file = new StoreFile { Path = path, StoreID = Guid.NewGuid().ToString("N").ToUpper() };
+            var file = new StoreFile { Path = path, StoreID = NewId() };
             if (File.Exists(path))
             {
                 var doc = new XmlDocument();
@@ -90,10 +90,18 @@ namespace Redemption
             return folder;
         }
 
+        /// <summary>
+        /// A new EntryID or StoreID.
+        /// </summary>
+        internal static string NewId()
+        {
+            return Guid.NewGuid().ToString("N").ToUpper();
+        }
+
         private static string IdOf(XmlElement element)
         {
             string id = element.GetAttribute("id");
-            return id.Length > 0 ? id : Guid.NewGuid().ToString("N").ToUpper();
+            return id.Length > 0 ? id : NewId();
         }
 
         /// <summary>
@@ -153,7 +161,7 @@ namespace Redemption
             Parent = parent;
             Name = name;
             DefaultItemType = defaultItemType;
-            EntryID = Guid.NewGuid().ToString("N").ToUpper();
+            EntryID = StoreFile.NewId();
             Folders = new List<FolderData>();
             Items = new List<ItemData>();
         }
@@ -185,7 +193,7 @@ namespace Redemption
         /// </summary>
         internal void AddCopy(ItemData item)
         {
-            var copy = new ItemData(Guid.NewGuid().ToString("N").ToUpper(), item.MessageClass);
+            var copy = new ItemData(StoreFile.NewId(), item.MessageClass);
             foreach (KeyValuePair<string, object> property in item.Properties)
             {
                 copy.Properties[property.Key] = property.Value;
