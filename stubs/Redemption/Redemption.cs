@@ -204,9 +204,16 @@ namespace Redemption
             _files.Add(defaultStore);
         }
 
+        /// <summary>
+        /// The profile's store, as its file is now.
+        /// </summary>
         public RDOStore DefaultStore
         {
-            get { return new RDOPstStore(_files[0], _session); }
+            get
+            {
+                _files[0].Refresh();
+                return new RDOPstStore(_files[0], _session);
+            }
         }
 
         /// <summary>

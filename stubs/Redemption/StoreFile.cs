@@ -12,6 +12,7 @@ namespace Redemption
     internal class StoreFile
     {
         private static readonly Dictionary<string, StoreFile> _attached = new Dictionary<string, StoreFile>();
+        private DateTime _lastWrite;
 
         internal string Path { get; private set; }
         internal string Name { get; private set; }
@@ -26,11 +27,8 @@ namespace Redemption
             var file = new StoreFile { Path = path, StoreID = NewId() };
             if (File.Exists(path))
             {
-                var doc = new XmlDocument();
-                doc.Load(path);
-                XmlElement store = doc.DocumentElement;
-                file.Name = displayName ?? store.GetAttribute("name");
-                file.Root = file.ReadFolder((XmlElement)store.SelectSingleNode("folder"), null);
+                file.Read();
+                file.Name = displayName ?? file.Name;
             }
             else
             {
@@ -43,6 +41,31 @@ namespace Redemption
                 _attached[file.StoreID] = file;
             }
             return file;
+        }
+
+        /// <summary>
+        /// Reads the file again when it has changed on disk since it was last read or written, as
+        /// Outlook's own store shows mail that arrived while the session stayed open.
+        /// </summary>
+        internal void Refresh()
+        {
+            lock (this)
+            {
+                if (File.GetLastWriteTimeUtc(Path) != _lastWrite)
+                {
+                    Read();
+                }
+            }
+        }
+
+        private void Read()
+        {
+            _lastWrite = File.GetLastWriteTimeUtc(Path);
+            var doc = new XmlDocument();
+            doc.Load(Path);
+            XmlElement store = doc.DocumentElement;
+            Name = store.GetAttribute("name");
+            Root = ReadFolder((XmlElement)store.SelectSingleNode("folder"), null);
         }
 
         internal void Detach()
@@ -119,6 +142,7 @@ namespace Redemption
                     WriteFolder(writer, Root);
                     writer.WriteEndElement();
                 }
+                _lastWrite = File.GetLastWriteTimeUtc(Path);
             }
         }
 
