@@ -294,8 +294,8 @@ namespace OutlookSyncback.Core
                 backupFile = _destination + _backupName + "\\" + BACKUPENCRYPTEDFILENAME;
                 if (File.Exists(backupFile))
                 {
-                    // Decrypts again only when the previous load did not leave a decrypted copy,
-                    // or that copy has been deleted.
+                    // Decrypts again unless an earlier run left its decrypted copy, as a failed
+                    // write-back does, and that copy still exists.
                     if (!decryptedFileExists || !File.Exists(_tmpFilePath))
                     {
                         _stage = "Decryption is in progress...";
@@ -333,6 +333,13 @@ namespace OutlookSyncback.Core
 
             // Remove created pst files
             UnloadStores();
+
+            // The decrypted copy is not kept once its store is detached.
+            if (_decryptedFileExists)
+            {
+                File.Delete(_tmpFilePath);
+                _decryptedFileExists = false;
+            }
 
             NotifyModelUpdate();
         }
@@ -574,23 +581,23 @@ namespace OutlookSyncback.Core
             else
                 maxItems = GetMaxItemsToProcess(_root);
 
-            // When there is nothing to copy, the method returns before the try block. The
-            // temporary store then stays attached and the temporary file is never copied back.
-            if (maxItems <= 0)
-                return;
-
-            _maxProgress = maxItems;
-
-            if (_root == null)
-                return;
-
-            Instance.StartTime = DateTime.Now;
-            Instance.Stage = "Synchronizing...";
-            Instance.ProcItemsIn10Secs = Instance.CurrentProgress;
-            Instance.ShowEstimateTime = true;
-
             try
             {
+                // When there is nothing to copy, the method returns here; the finally block still
+                // detaches the store and saves the file.
+                if (maxItems <= 0)
+                    return;
+
+                _maxProgress = maxItems;
+
+                if (_root == null)
+                    return;
+
+                Instance.StartTime = DateTime.Now;
+                Instance.Stage = "Synchronizing...";
+                Instance.ProcItemsIn10Secs = Instance.CurrentProgress;
+                Instance.ShowEstimateTime = true;
+
                 _root.SynchronizeMapi(inbox, usbInbox, rule);
             }
             catch (OpCancelledException)
@@ -636,22 +643,24 @@ namespace OutlookSyncback.Core
                         _currentProgress = 20;
 
                         string epstUSBData = _destination + _backupName + "\\" + BACKUPENCRYPTEDFILENAME;
-                        if (File.Exists(epstUSBData))
-                        {
-                            // The old encrypted file is deleted first; if the copy that follows
-                            // fails, the exception is swallowed and no backup file is left.
-                            File.Delete(epstUSBData);
-                        }
                         Thread.Sleep(1000); ;
                         _currentProgress = 30;
                         try
                         {
-                            CryptoManager.CopyFile(srcUSBData, epstUSBData);
+                            // The new file is written beside the old one, which is replaced only
+                            // once the copy has succeeded; a failed copy is reported.
+                            CryptoManager.CopyFile(srcUSBData, epstUSBData + ".new");
 
                         }
                         catch (Exception)
                         {
+                            throw;
                         }
+                        if (File.Exists(epstUSBData))
+                        {
+                            File.Delete(epstUSBData);
+                        }
+                        File.Move(epstUSBData + ".new", epstUSBData);
                         _currentProgress = 100;
                     }
                     else
@@ -659,6 +668,10 @@ namespace OutlookSyncback.Core
                         string pstUSBData = _destination + _backupName + "\\" + BACKUPFILENAME;
                         File.Copy(srcUSBData, pstUSBData, true);
                     }
+
+                    // The decrypted copy is not kept once it is written back.
+                    File.Delete(srcUSBData);
+                    _decryptedFileExists = false;
                 }
             }
         }
@@ -790,13 +803,13 @@ namespace OutlookSyncback.Core
             path += name;
             try
             {
-                // An existing backup set with the same name is replaced. Errors are ignored, so
-                // synchronization may continue into a folder that is only partly cleared.
+                // An existing backup set with the same name is replaced. An error stops the run,
+                // so synchronization never continues into a folder that is only partly cleared.
                 if (Directory.Exists(path))
                     Utils.DeleteDirectory(path, true, null);
                 Directory.CreateDirectory(path);
             }
-            catch (Exception) { }
+            catch (Exception) { throw; }
 
             _backupName = name;
 

@@ -169,10 +169,13 @@ namespace OutlookSyncback.Core
                 // validated before the handles are released.
                 OutlookManager.Instance.ShowEstimateTime = false;
                 OutlookManager.Instance.Stage = "Validating stores...";
-                // The PC folder's store is the one validated. The backup store is not touched
-                // here.
-                RDOPstStore store = ((IRDOFolder)folderMAPI).Store as RDOPstStore;
-                ((IRDOPstStore)store).ValidateIPMTree();
+                // The PC folder's store is the one validated, when it is a PST store. The backup
+                // store is not touched here.
+                RDOPstStore store = folderMAPI == null ? null : ((IRDOFolder)folderMAPI).Store as RDOPstStore;
+                if (store != null)
+                {
+                    ((IRDOPstStore)store).ValidateIPMTree();
+                }
                 if (folderMAPI != null)
                 {
                     Marshal.ReleaseComObject(folderMAPI);
@@ -373,7 +376,7 @@ namespace OutlookSyncback.Core
                         {
                             // A missing PC folder is created only when some descendant is checked.
                             // That gives the checked children a parent to be copied into.
-                            if (node.SyncRule == SyncRule.PCInc() || node.SyncRule == SyncRule.None() || node.SyncRule == SyncRule.PCRepl())
+                            if (node.SyncRule == SyncRule.PCInc() || node.SyncRule == SyncRule.None() || node.SyncRule == SyncRule.PCRepl() || node.SyncRule == SyncRule.Both())
                             {
                                 bool hasCheckedChilds = false;
                                 hasCheckedChilds = node.HasCheckedChilds(node.ChildNodes);
@@ -391,7 +394,7 @@ namespace OutlookSyncback.Core
                         if (folderUSB == null)
                         {
                             // This mirrors the PC case above for a folder missing on the drive.
-                            if (node.SyncRule == SyncRule.USBRepl() || node.SyncRule == SyncRule.USBInc() || node.SyncRule == SyncRule.None())
+                            if (node.SyncRule == SyncRule.USBRepl() || node.SyncRule == SyncRule.USBInc() || node.SyncRule == SyncRule.None() || node.SyncRule == SyncRule.Both())
                             {
                                 bool hasCheckedChilds = false;
                                 hasCheckedChilds = node.HasCheckedChilds(node.ChildNodes);
@@ -538,12 +541,12 @@ namespace OutlookSyncback.Core
                 }
                 try
                 {
-                    // If the query fails, rs stays null and the loop below is skipped.
+                    // A failed query is reported; an empty result would copy every item again.
                     rs = ((IRDOItems)((IRDOFolder)destination).Items).MAPITable.ExecSQL(sql) as Recordset;
                 }
                 catch (Exception)
                 {
-                    
+                    throw;
                 }           
                 while (rs != null && !rs.EOF && !IsOpCancelled)
                 {
@@ -565,7 +568,7 @@ namespace OutlookSyncback.Core
                 }
                 catch (Exception)
                 {
-                    
+                    throw;
                 }
                 int itemsCount = rs2.RecordCount;
                 // Both-way progress covers two passes: source records first, then the destination
@@ -754,7 +757,7 @@ namespace OutlookSyncback.Core
                 // Each child folder is released after use at the end of the loop body.
                 foreach (RDOFolder rfolder in (IRDOFolders)((IRDOFolder)folderUSB).Folders)
                 {
-                    if (_childNodesByName.ContainsKey(((IRDOFolder)rfolder).Name))
+                    if (_childNodesByName != null && _childNodesByName.ContainsKey(((IRDOFolder)rfolder).Name))
                     {
                         OutlookTreeNode node = _childNodesByName[((IRDOFolder)rfolder).Name];
                         node._countUSB = ((IRDOItems)((IRDOFolder)rfolder).Items).Count;
@@ -1132,15 +1135,14 @@ namespace OutlookSyncback.Core
         }
 
         /// <summary>
-        /// Sums item sizes for items 1 to n using 1-based indexing. n must be at least 1, which
-        /// holds because the caller checks the count first.
+        /// Sums item sizes for items 1 to n using 1-based indexing.
         /// </summary>
-        private int GetSize(RDOItems col, int n) {
-          if (n == 1) {
-            // Recursion depth equals the item count, so one call level is made per item.
-            return ((IRDOMail)((IRDOItems)col).get__Item(1)).Size;
+        private long GetSize(RDOItems col, int n) {
+          long size = 0;
+          for (int i = 1; i <= n; i++) {
+            size += ((IRDOMail)((IRDOItems)col).get__Item(i)).Size;
           }
-          return GetSize(col, (n - 1)) + ((IRDOMail)((IRDOItems)col).get__Item(n)).Size;
+          return size;
         }
 
         private ulong GetSize(RDOFolder folder)

@@ -29,12 +29,12 @@ namespace OutlookSyncback.Core
 
         public static bool operator==(SyncRule x, SyncRule y)
         {
-            return x.value == y.value;
+            return Equals(x, y);
         }
 
         public static bool operator!=(SyncRule x, SyncRule y)
         {
-            return !(x.value == y.value);
+            return !Equals(x, y);
         }
 
         public override string ToString()

@@ -64,6 +64,7 @@ namespace OutlookSyncback.Core
                     string usbDrive = null;
                     var usbForm = new UsbSelectionForm(drives);
                     bool selectionMade = usbForm.ShowDialog() == System.Windows.Forms.DialogResult.OK;
+                    usbForm.Dispose();
                     // The chosen drive is read from a static property after the dialog closes. A
                     // cancelled or empty choice aborts startup.
                     bool validSelection = !String.IsNullOrEmpty(UsbSelectionForm.USBDrive);

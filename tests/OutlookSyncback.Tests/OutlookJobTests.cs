@@ -119,6 +119,13 @@ namespace OutlookSyncback.Tests
         private static readonly SyncRule[] AllRules = { SyncRule.USBInc(), SyncRule.USBRepl(), SyncRule.PCInc(), SyncRule.PCRepl(), SyncRule.Both() };
 
         [Fact]
+        public void ARuleComparedWithNullIsNotEqual()
+        {
+            Assert.False(SyncRule.Both() == null);
+            Assert.True(null != SyncRule.Both());
+        }
+
+        [Fact]
         public void AFolderOnOneSideOnlyIsCopiedToTheOtherByItsRule()
         {
             OutlookManager manager = TestProgram.StartWithTree(Store(Folder("Tasks", 3, Note("t1")), Folder("Inbox", 0)));
@@ -136,6 +143,25 @@ namespace OutlookSyncback.Tests
             Assert.Equal(new[] { "c@x" }, StoreXml.Items(PcStore, "Archive"));
             Assert.Equal(new[] { "d@x" }, StoreXml.Items(PcStore, "Archive/2024"));
             Assert.Equal("2", TestProgram.Node(manager, "Archive").FullSizeStringPc);
+        }
+
+        [Fact]
+        public void BothWaysMakesAFolderMissingOnOneSideForItsCheckedSubfolder()
+        {
+            OutlookManager manager = TestProgram.StartWithTree(Store(Folder("Work", 0, Folder("Docs", 5, Note("pc doc")))));
+            TestProgram.WriteBackup("b", Store(Folder("Archive", 0, Folder("2024", 0, Mail("d@x", "2024-01-01T10:00:00")))));
+            manager.LoadBackupInTree("b");
+            // The rule is chosen on the folder and only its subfolder is checked.
+            foreach (string path in new[] { "Work/Docs", "Archive/2024" })
+            {
+                TestProgram.Node(manager, path.Split('/')[0]).SyncRule = SyncRule.Both();
+                TestProgram.Node(manager, path).IsChecked = true;
+            }
+
+            TestProgram.Synchronize(manager);
+
+            Assert.Equal(new[] { "d@x" }, StoreXml.Items(PcStore, "Archive/2024"));
+            Assert.Equal(new[] { "pc doc" }, StoreXml.Items(BackupFile("b"), "Work/Docs"));
         }
 
         [Fact]
@@ -205,11 +231,15 @@ namespace OutlookSyncback.Tests
             string epst = Path.Combine(TestProgram.BackupFolder("enc"), "talvolixbup.epst");
             Assert.Equal(new[] { epst }, Directory.GetFiles(TestProgram.BackupFolder("enc")));
             Assert.DoesNotContain("Inbox", File.ReadAllText(epst));
+            // No decrypted copy is left in the temp folder.
+            string plainCopy = Path.Combine(Path.GetTempPath(), "talvolixbup.pst");
+            Assert.False(File.Exists(plainCopy));
 
             manager.UnloadBackupFromTree();
             manager.LoadBackupInTree("enc");
             Assert.Null(TestProgram.Node(manager, "Stale"));
             Assert.Equal("21", manager.Root.FullSizeStringUsb);
+            Assert.False(File.Exists(plainCopy));
 
             // A new PC note goes to the device by Update USB, written back encrypted.
             File.WriteAllText(PcStore, File.ReadAllText(PcStore).Replace("<text name=\"Subject\">Call the bank</text>", "<text name=\"Subject\">Call the bank</text></item><item class=\"IPM.StickyNote\"><text name=\"Subject\">Water the plants</text>"));
@@ -222,6 +252,7 @@ namespace OutlookSyncback.Tests
             manager.LoadBackupInTree("enc");
 
             Assert.Equal("3", notes.FullSizeStringUsb);
+            Assert.False(File.Exists(plainCopy));
         }
     }
 }
