@@ -366,6 +366,7 @@ namespace OutlookSyncback.Controls
 
         private ListViewItem _loadedBackupItem = null;
         private bool _isLoaded = false;
+        private bool _isLoading = false;
         private bool _isUSBBackupLoaded = false;
         private SynchronizationMode _synchronizationMode;
 
@@ -420,10 +421,11 @@ namespace OutlookSyncback.Controls
         /// </summary>
         private void StartLoadingLocalOutlookTree(object sender, EventArgs e)
         {
-            // Loading happens once per control. Later ParentChanged events after the tree is built
-            // do nothing.
-            if (!_isLoaded)
+            // Loading happens once per control. Later ParentChanged events, while the tree loads
+            // or after it is built, do nothing.
+            if (!_isLoaded && !_isLoading)
             {
+                _isLoading = true;
                 GoToProcessingMode(true, SynchronizationMode.Load);
                 var loadThread = new System.Threading.Thread(PerformLoadingLocalOutlookTree);
                 // The apartment must be set before Start. An explicit thread is used instead of a
@@ -517,6 +519,10 @@ namespace OutlookSyncback.Controls
                 {
                     SyncbackApplication.OutlookManager.IsFullBackupOrRestore = true;
                     GoToProcessingMode(true, SynchronizationMode.FullRestore);
+                }
+                else
+                {
+                    return;
                 }
 
             }
@@ -798,6 +804,16 @@ namespace OutlookSyncback.Controls
         {
             // update the state machine
             GoToProcessingMode(false, SynchronizationMode.Idle);
+            // A backup that failed to load is unloaded again and the error reported.
+            if (e.Error != null)
+            {
+                UnloadBackup();
+                if (ErrorOccured != null)
+                {
+                    ErrorOccured(this, e.Error);
+                }
+                return;
+            }
             UpdateControl(true);
             IsUSBBackupLoaded = true;
         }

@@ -170,9 +170,12 @@ namespace OutlookSyncback.Forms
 
             // An empty message closes the pane only when it is showing info; a shown error stays
             // visible.
-            if ("" == s && _infoShowing)
+            if ("" == s)
             {
-                HideErrorPane();
+                if (_infoShowing)
+                {
+                    HideErrorPane();
+                }
                 return;
             }
 

@@ -225,6 +225,38 @@ namespace OutlookSyncback.Tests
         }
 
         [Fact]
+        public void ABackupThatFailsToLoadIsReportedAndNotShownAsLoaded()
+        {
+            Ui.Run(() =>
+            {
+                _program.ClearChecks();
+                TestProgram.WriteBackup("broken", "damaged");
+                TestProgram.WriteBackup("another", TestProgram.Sample);
+                _program.RunJob("buttonFullBackup");
+                ListView backups = Ui.Find<ListView>(_program.Form, "listViewBackups");
+                Label loaded = Ui.Find<Label>(_program.Form, "labelLeft");
+                Action<string> load = name =>
+                {
+                    backups.Items.Cast<ListViewItem>().Single(item => item.Text == name).Selected = true;
+                    _program.Button("btnLoadBackup").PerformClick();
+                    Ui.Pump(() => _program.Button("buttonFullBackup").Enabled);
+                };
+
+                load("broken");
+                Assert.NotNull(_program.Error);
+                Assert.Equal("Microsoft Outlook data folders", loaded.Text);
+
+                // The load ends with an empty info, which leaves the error shown.
+                string error = _program.Error;
+                load("another");
+                Assert.Equal(error, _program.Error);
+                Assert.EndsWith("<-> another", loaded.Text);
+                Assert.Equal("5", TestProgram.Node(_program.Manager, "Inbox").FullSizeStringUsb);
+                _program.Button("buttonCloseError").PerformClick();
+            });
+        }
+
+        [Fact]
         public void FullRestoreAndRemoveBackupFileAskFirst()
         {
             Ui.Run(() =>
