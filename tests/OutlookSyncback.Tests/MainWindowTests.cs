@@ -235,11 +235,15 @@ namespace OutlookSyncback.Tests
                 _program.RunJob("buttonFullBackup");
                 ListView backups = Ui.Find<ListView>(_program.Form, "listViewBackups");
                 Label loaded = Ui.Find<Label>(_program.Form, "labelLeft");
+                // The buttons come back while a load unloads the backup before it, so the test waits
+                // for the load's own worker.
+                var loader = (System.ComponentModel.BackgroundWorker)typeof(OutlookControl).GetField("loadUSBBackupWorker", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .GetValue(Ui.Find<OutlookControl>(_program.Form));
                 Action<string> load = name =>
                 {
                     backups.Items.Cast<ListViewItem>().Single(item => item.Text == name).Selected = true;
                     _program.Button("btnLoadBackup").PerformClick();
-                    Ui.Pump(() => _program.Button("buttonFullBackup").Enabled);
+                    Ui.Pump(() => !loader.IsBusy);
                 };
 
                 load("broken");
