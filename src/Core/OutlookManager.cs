@@ -643,13 +643,14 @@ namespace OutlookSyncback.Core
                         _currentProgress = 20;
 
                         string epstUSBData = _destination + _backupName + "\\" + BACKUPENCRYPTEDFILENAME;
+                        string newEpstUSBData = epstUSBData + ".new";
                         Thread.Sleep(1000); ;
                         _currentProgress = 30;
                         try
                         {
                             // The new file is written beside the old one, which is replaced only
                             // once the copy has succeeded; a failed copy is reported.
-                            CryptoManager.CopyFile(srcUSBData, epstUSBData + ".new");
+                            CryptoManager.CopyFile(srcUSBData, newEpstUSBData);
 
                         }
                         catch (Exception)
@@ -660,7 +661,7 @@ namespace OutlookSyncback.Core
                         {
                             File.Delete(epstUSBData);
                         }
-                        File.Move(epstUSBData + ".new", epstUSBData);
+                        File.Move(newEpstUSBData, epstUSBData);
                         _currentProgress = 100;
                     }
                     else
