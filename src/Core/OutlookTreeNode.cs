@@ -94,17 +94,17 @@ namespace OutlookSyncback.Core
 
         private OutlookTreeNode(RDOFolder folder, bool isPC)
         {
-            _displayName = ((IRDOFolder)folder).Name;
+            _displayName = folder.Name;
             _folderFQN = GetFolderFQN(folder);
             // The item type is needed before GetIcon and AddColumns are used.
-            _defaultItemType = (rdoItemType)((IRDOFolder)folder).DefaultItemType;
+            _defaultItemType = (rdoItemType)folder.DefaultItemType;
 
             if (isPC)
             {
                 //get size of folder
                 _sizePC = 0;
                 // A size is computed only for non-empty folders. Empty ones keep size 0.
-                _countPC = ((IRDOItems)((IRDOFolder)folder).Items).Count;
+                _countPC = folder.Items.Count;
                 if (_countPC > 0)
                 {
                     _sizePC = 0;
@@ -117,20 +117,20 @@ namespace OutlookSyncback.Core
                     }
                     else
                     {
-                        _sizePC = GetSize(((IRDOFolder)folder).Items, ((IRDOItems)((IRDOFolder)folder).Items).Count);
+                        _sizePC = GetSize(folder.Items, folder.Items.Count);
                     }
                 }
             }
             else
             {
                 // For a drive folder, only the count is kept and the PC fields stay at -1.
-                _countUSB = ((IRDOItems)((IRDOFolder)folder).Items).Count;
+                _countUSB = folder.Items.Count;
             }
 
             _default = false;
             _icon = GetIcon();
             // Subfolders are read before this folder's handle is released.
-            ReadContents(((IRDOFolder)folder).Folders, isPC, true);
+            ReadContents(folder.Folders, isPC, true);
             Marshal.ReleaseComObject(folder);
             folder = null;
         }
@@ -171,10 +171,10 @@ namespace OutlookSyncback.Core
                 OutlookManager.Instance.Stage = "Validating stores...";
                 // The PC folder's store is the one validated, when it is a PST store. The backup
                 // store is not touched here.
-                RDOPstStore store = folderMAPI == null ? null : ((IRDOFolder)folderMAPI).Store as RDOPstStore;
+                RDOPstStore store = folderMAPI == null ? null : folderMAPI.Store as RDOPstStore;
                 if (store != null)
                 {
-                    ((IRDOPstStore)store).ValidateIPMTree();
+                    store.ValidateIPMTree();
                 }
                 if (folderMAPI != null)
                 {
@@ -197,11 +197,11 @@ namespace OutlookSyncback.Core
                 RDOFolders foldersUSB = null;
                 if (parentPC != null)
                 {
-                    foldersPC = ((IRDOFolder)parentPC).Folders;
+                    foldersPC = parentPC.Folders;
                 }
                 if (parentUSB != null)
                 {
-                    foldersUSB = ((IRDOFolder)parentUSB).Folders;
+                    foldersUSB = parentUSB.Folders;
                 }
 
                 RDOFolder folderPC = null;
@@ -342,11 +342,11 @@ namespace OutlookSyncback.Core
                 RDOFolders foldersUSB = null;
                 if (parentPC != null)
                 {
-                    foldersPC = ((IRDOFolder)parentPC).Folders;
+                    foldersPC = parentPC.Folders;
                 }
                 if (parentUSB != null)
                 {
-                    foldersUSB = ((IRDOFolder)parentUSB).Folders;
+                    foldersUSB = parentUSB.Folders;
                 }
                
                 try
@@ -385,7 +385,7 @@ namespace OutlookSyncback.Core
                                 {
                                     // The new folder takes its name and item type from the drive
                                     // copy.
-                                    folderPC = ((IRDOFolder)parentPC).Folders.Add(folderUSB.Name, folderUSB.DefaultItemType);
+                                    folderPC = parentPC.Folders.Add(folderUSB.Name, folderUSB.DefaultItemType);
                                     node._countPC = 0;
                                 }
                             }
@@ -401,7 +401,7 @@ namespace OutlookSyncback.Core
 
                                 if (hasCheckedChilds)
                                 {
-                                    folderUSB = ((IRDOFolder)parentUSB).Folders.Add(folderPC.Name, folderPC.DefaultItemType);
+                                    folderUSB = parentUSB.Folders.Add(folderPC.Name, folderPC.DefaultItemType);
                                     node._countUSB = 0;
                                 }
 
@@ -542,7 +542,7 @@ namespace OutlookSyncback.Core
                 try
                 {
                     // A failed query is reported; an empty result would copy every item again.
-                    rs = ((IRDOItems)((IRDOFolder)destination).Items).MAPITable.ExecSQL(sql) as Recordset;
+                    rs = destination.Items.MAPITable.ExecSQL(sql) as Recordset;
                 }
                 catch (Exception)
                 {
@@ -550,7 +550,7 @@ namespace OutlookSyncback.Core
                 }           
                 while (rs != null && !rs.EOF && !IsOpCancelled)
                 {
-                    OutlookItem item = new OutlookItem(rs, ((IRDOFolder)destination).StoreID);
+                    OutlookItem item = new OutlookItem(rs, destination.StoreID);
                     string eName = item.GetName(rs, sourceItems);
                     // Add throws if GetName returns a name that is already a key.
                     sourceItems.Add(eName, item);
@@ -564,7 +564,7 @@ namespace OutlookSyncback.Core
                 }
                 try
                 {
-                    rs2 = ((IRDOItems)((IRDOFolder)source).Items).MAPITable.ExecSQL(sql) as Recordset;
+                    rs2 = source.Items.MAPITable.ExecSQL(sql) as Recordset;
                 }
                 catch (Exception)
                 {
@@ -580,7 +580,7 @@ namespace OutlookSyncback.Core
                 int itemNumber = 0;
                 while (rs2 != null && !rs2.EOF && !IsOpCancelled)
                 {
-                    OutlookItem item = new OutlookItem(rs2, ((IRDOFolder)source).StoreID);
+                    OutlookItem item = new OutlookItem(rs2, source.StoreID);
                     string eName = item.GetName(rs2, destItems);
                     destItems.Add(eName, item);
                     itemNumber += 1;
@@ -593,7 +593,7 @@ namespace OutlookSyncback.Core
                     // names are treated as the same item and left alone.
                     if (!sourceItems.ContainsKey(eName))
                     {
-                        ((IRDOMail)((IRDOSession)((IRDOFolder)source).Session).GetMessageFromID(item.EntryID, ((IRDOFolder)source).StoreID, null)).CopyTo(destination);
+                        source.Session.GetMessageFromID(item.EntryID, source.StoreID, null).CopyTo(destination);
                         destItemsCount += 1;
                     }                
                     rs2.MoveNext();
@@ -608,7 +608,7 @@ namespace OutlookSyncback.Core
                         OutlookManager.Instance.CurrentProgress += 1;
                         if (!destItems.ContainsKey(item.Name))
                         {
-                            ((IRDOMail)((IRDOSession)((IRDOFolder)destination).Session).GetMessageFromID(item.EntryID, ((IRDOFolder)destination).StoreID, null)).CopyTo(source);
+                            destination.Session.GetMessageFromID(item.EntryID, destination.StoreID, null).CopyTo(source);
                             srcItemsCount += 1;
                         }
                         if (IsOpCancelled)
@@ -647,7 +647,7 @@ namespace OutlookSyncback.Core
                 OutlookManager.Instance.CurrentProcItemProgress = itemNumber.ToString();
                 if (destination != null && !IsOpCancelled)
                 {                  
-                    foreach (RDOMail ritem in (IRDOItems)((IRDOFolder)source).Items)
+                    foreach (RDOMail ritem in source.Items)
                     {
                         OutlookManager.Instance.CurrentProcessedItem = @"\" + (ritem.Subject == null ? "[No subject]" : ritem.Subject);
                         ritem.CopyTo(destination);
@@ -755,18 +755,18 @@ namespace OutlookSyncback.Core
             if (folderUSB != null)
             {
                 // Each child folder is released after use at the end of the loop body.
-                foreach (RDOFolder rfolder in (IRDOFolders)((IRDOFolder)folderUSB).Folders)
+                foreach (RDOFolder rfolder in folderUSB.Folders)
                 {
-                    if (_childNodesByName != null && _childNodesByName.ContainsKey(((IRDOFolder)rfolder).Name))
+                    if (_childNodesByName != null && _childNodesByName.ContainsKey(rfolder.Name))
                     {
-                        OutlookTreeNode node = _childNodesByName[((IRDOFolder)rfolder).Name];
-                        node._countUSB = ((IRDOItems)((IRDOFolder)rfolder).Items).Count;
+                        OutlookTreeNode node = _childNodesByName[rfolder.Name];
+                        node._countUSB = rfolder.Items.Count;
                         OutlookManager.Instance.CurrentProcessedFolder = node.FolderFQN;
                         node.LoadBackupItems(rfolder, false);
                     }
                     else
                     {
-                        OutlookTreeNode node = new OutlookTreeNode(((IRDOFolder)rfolder).Name, GetFolderFQN(rfolder), (rdoItemType)((IRDOFolder)rfolder).DefaultItemType, ((IRDOItems)((IRDOFolder)rfolder).Items).Count);
+                        OutlookTreeNode node = new OutlookTreeNode(rfolder.Name, GetFolderFQN(rfolder), (rdoItemType)rfolder.DefaultItemType, rfolder.Items.Count);
                         OutlookManager.Instance.CurrentProcessedFolder = node.FolderFQN;
                         if (_childNodes == null)
                         {
@@ -1140,7 +1140,7 @@ namespace OutlookSyncback.Core
         private long GetSize(RDOItems col, int n) {
           long size = 0;
           for (int i = 1; i <= n; i++) {
-            size += ((IRDOMail)((IRDOItems)col).get__Item(i)).Size;
+            size += col.get__Item(i).Size;
           }
           return size;
         }
@@ -1154,8 +1154,8 @@ namespace OutlookSyncback.Core
             {
                 // The EntryID is split after its first 8 characters. The tail is passed as the id
                 // and the head as the second argument.
-                id = ((IRDOFolder)folder).EntryID.Substring(8);
-                store = ((IRDOFolder)folder).EntryID.Substring(0, 8);
+                id = folder.EntryID.Substring(8);
+                store = folder.EntryID.Substring(0, 8);
                 // Any failure leaves size at 0, which makes the constructor fall back to summing
                 // item sizes.
                 GetFolderSize(id, store, out size);
@@ -1174,11 +1174,11 @@ namespace OutlookSyncback.Core
         /// </summary>
         private string GetFolderFQN(RDOFolder folder)
         {
-            if (((IRDOFolder)folder).Parent == null)
+            if (folder.Parent == null)
             {
                 return string.Empty;
             }
-            return GetFolderFQN(((IRDOFolder)folder).Parent) + @"\" + ((IRDOFolder)folder).Name;
+            return GetFolderFQN(folder.Parent) + @"\" + folder.Name;
         }
 
         internal void ReadContents(RDOFolders folders, bool isPC, bool updateProgress)
@@ -1190,7 +1190,7 @@ namespace OutlookSyncback.Core
                 return;
             }
 
-            foreach (RDOFolder folder in (IRDOFolders)folders)
+            foreach (RDOFolder folder in folders)
             {
                 try
                 {
@@ -1481,7 +1481,7 @@ namespace OutlookSyncback.Core
             Recordset recordsetUsb = null;
             try
             {
-                recordsetUsb = ((IRDOItems)((IRDOFolder)folderUSB).Items).MAPITable.ExecSQL(sql) as Recordset;
+                recordsetUsb = folderUSB.Items.MAPITable.ExecSQL(sql) as Recordset;
             }
             catch (Exception)
             {
@@ -1492,7 +1492,7 @@ namespace OutlookSyncback.Core
             StringBuilder sb = new StringBuilder();
             while (recordsetUsb != null && !recordsetUsb.EOF)
             {
-                OutlookItem item = new OutlookItem(recordsetUsb, ((IRDOFolder)folderUSB).StoreID);
+                OutlookItem item = new OutlookItem(recordsetUsb, folderUSB.StoreID);
                 string usbName = item.GetName(recordsetUsb, USBItemDict);
                 USBItemDict.Add(usbName, item);
                 // Builds an OR filter of drive entry IDs, separating each with " OR ".
@@ -1505,13 +1505,13 @@ namespace OutlookSyncback.Core
                 sb.Remove(sb.Length - 4, 3);
             }
             MAPITable mapiTable = new MAPITable();
-            ((_IMAPITable)mapiTable).Item = ((IRDOFolder)folderPC).Items;
+            mapiTable.Item = folderPC.Items;
 #endregion
 
             Recordset recordsetPC = null;
             try
             {
-                recordsetPC = ((IRDOItems)((IRDOFolder)folderPC).Items).MAPITable.ExecSQL(sql) as Recordset;
+                recordsetPC = folderPC.Items.MAPITable.ExecSQL(sql) as Recordset;
             }
             catch (Exception)
             {
@@ -1523,7 +1523,7 @@ namespace OutlookSyncback.Core
             StringBuilder sb2 = new StringBuilder("SELECT EntryID FROM Folder WHERE ");
             while (recordsetPC != null && !recordsetPC.EOF)
             {
-                OutlookItem item = new OutlookItem(recordsetPC, ((IRDOFolder)folderPC).StoreID);
+                OutlookItem item = new OutlookItem(recordsetPC, folderPC.StoreID);
                 string eName = item.GetName(recordsetPC, PCItemDict);
                 PCItemDict.Add(eName, item);
                 // Items only on the PC are queued for the drive only under USBInc or Both.
@@ -1548,7 +1548,7 @@ namespace OutlookSyncback.Core
                 {
                     // A single Restrict call fetches all new items at once. If it fails, copyItems
                     // stays null and nothing is copied.
-                    copyItems = ((IRDOItems)((IRDOFolder)folderPC).Items).Restrict(sb2.ToString());
+                    copyItems = folderPC.Items.Restrict(sb2.ToString());
                 }
                 catch (Exception)
                 {
@@ -1556,7 +1556,7 @@ namespace OutlookSyncback.Core
                 }
                 if (copyItems != null)
                 {
-                    foreach(RDOMail rmail in (IRDOItems)copyItems)
+                    foreach(RDOMail rmail in copyItems)
                     {
                         rmail.CopyTo(folderUSB);
                         _countUSB += 1;
@@ -1584,7 +1584,7 @@ namespace OutlookSyncback.Core
                     RDOItems copyItems = null;
                     try
                     {
-                        copyItems = ((IRDOItems)((IRDOFolder)folderUSB).Items).Restrict(sb2.ToString());
+                        copyItems = folderUSB.Items.Restrict(sb2.ToString());
                     }
                     catch (Exception)
                     {
@@ -1592,7 +1592,7 @@ namespace OutlookSyncback.Core
                     }                    
                     if (copyItems != null)
                     {
-                        foreach(RDOMail rmail in (IRDOItems)copyItems)
+                        foreach(RDOMail rmail in copyItems)
                         {
                             rmail.CopyTo(folderPC);
                             OutlookManager.Instance.CurrentProgress += 1;
@@ -1609,7 +1609,7 @@ namespace OutlookSyncback.Core
             #endregion
             
             // Recursion into the subfolders happens only after this folder's items are merged.
-            Synchronize(((IRDOFolder)folderPC).Folders, ((IRDOFolder)folderUSB).Folders, folderPC, folderUSB, rule);
+            Synchronize(folderPC.Folders, folderUSB.Folders, folderPC, folderUSB, rule);
         }
     }
 }

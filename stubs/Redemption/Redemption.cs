@@ -69,53 +69,7 @@ namespace Redemption
         }
     }
 
-    public interface IRDOSession
-    {
-        RDOMail GetMessageFromID(string entryID, string storeID, object flags);
-    }
-
-    public interface IRDOPstStore
-    {
-        void ValidateIPMTree();
-    }
-
-    public interface IRDOFolder
-    {
-        string Name { get; }
-        string EntryID { get; }
-        string StoreID { get; }
-        int DefaultItemType { get; }
-        RDOFolder Parent { get; }
-        RDOFolders Folders { get; }
-        RDOItems Items { get; }
-        RDOSession Session { get; }
-        RDOStore Store { get; }
-    }
-
-    public interface IRDOFolders : IEnumerable
-    {
-    }
-
-    public interface IRDOItems : IEnumerable
-    {
-        int Count { get; }
-        RDOMail get__Item(int index);
-        MAPITable MAPITable { get; }
-        RDOItems Restrict(string filter);
-    }
-
-    public interface IRDOMail
-    {
-        int Size { get; }
-        void CopyTo(object destination);
-    }
-
-    public interface _IMAPITable
-    {
-        object Item { get; set; }
-    }
-
-    public class RDOSession : ComWrapper, IRDOSession
+    public class RDOSession : ComWrapper
     {
         static RDOSession()
         {
@@ -261,7 +215,7 @@ namespace Redemption
         public abstract void Remove();
     }
 
-    public class RDOPstStore : RDOStore, IRDOPstStore
+    public class RDOPstStore : RDOStore
     {
         static RDOPstStore()
         {
@@ -303,7 +257,7 @@ namespace Redemption
         }
     }
 
-    public class RDOFolder : ComWrapper, IRDOFolder
+    public class RDOFolder : ComWrapper
     {
         static RDOFolder()
         {
@@ -378,7 +332,7 @@ namespace Redemption
         }
     }
 
-    public class RDOFolders : ComWrapper, IRDOFolders
+    public class RDOFolders : ComWrapper, IEnumerable
     {
         static RDOFolders()
         {
@@ -425,7 +379,7 @@ namespace Redemption
         }
     }
 
-    public class RDOItems : IRDOItems
+    public class RDOItems : IEnumerable
     {
         private readonly List<ItemData> _items;
 
@@ -480,7 +434,7 @@ namespace Redemption
         }
     }
 
-    public class RDOMail : IRDOMail
+    public class RDOMail
     {
         private readonly ItemData _item;
 
@@ -523,7 +477,7 @@ namespace Redemption
         }
     }
 
-    public class MAPITable : _IMAPITable
+    public class MAPITable
     {
         public object Item { get; set; }
 
