@@ -217,8 +217,7 @@ namespace OutlookSyncback.Controls
                     if (OutlookManager.Instance.ProcItemsIn10Secs < currentCount)
                     {
                         DateTime startTime = OutlookManager.Instance.StartTime;
-                        var dt = new TimeSpan();
-                        dt = DateTime.Now.Subtract(startTime);
+                        var dt = DateTime.Now.Subtract(startTime);
                         // Elapsed time is truncated to whole seconds and floored at 1 so the
                         // division below never divides by zero in the first second.
                         int currentTimeInSeconds = (int)dt.TotalSeconds == 0 ? 1 : (int)dt.TotalSeconds;
@@ -244,9 +243,7 @@ namespace OutlookSyncback.Controls
                     SyncbackApplication.OutlookManager.NotifyModelUpdate();
                 }
 
-                var remainingTime = new TimeSpan();
-
-                remainingTime = SyncbackApplication.OutlookManager.EndTime.Subtract(DateTime.Now);
+                var remainingTime = SyncbackApplication.OutlookManager.EndTime.Subtract(DateTime.Now);
 
                 // Before the first estimate EndTime is not in the future, so a placeholder is
                 // shown instead of a time.
@@ -553,8 +550,7 @@ namespace OutlookSyncback.Controls
                     if (LoadedBackupLvItemName.CompareTo(string.Empty) != 0)
                     {
                         //has user checked subfolders?
-                        bool checkedChilds = false;
-                        checkedChilds = SyncbackApplication.OutlookManager.Root.HasCheckedChilds(SyncbackApplication.OutlookManager.Root.ChildNodes);
+                        bool checkedChilds = SyncbackApplication.OutlookManager.Root.HasCheckedChilds(SyncbackApplication.OutlookManager.Root.ChildNodes);
                         if (!checkedChilds)
                         {
                             // The message text reaches the user through ErrorOccured in the catch
@@ -562,9 +558,8 @@ namespace OutlookSyncback.Controls
                             throw new Exception("No folder is selected. Please select at least one folder before synchronizing.");
                         }
 
-                        bool hasSyncRule = false;
                         //did the user chose any sync rule?
-                        hasSyncRule = SyncbackApplication.OutlookManager.Root.HasSelectedRule(SyncbackApplication.OutlookManager.Root.ChildNodes);
+                        bool hasSyncRule = SyncbackApplication.OutlookManager.Root.HasSelectedRule(SyncbackApplication.OutlookManager.Root.ChildNodes);
                         if (!hasSyncRule)
                         {
                             throw new Exception("Please select a Sync Rule before synchronizing.");
@@ -576,8 +571,7 @@ namespace OutlookSyncback.Controls
                     else //no backups - let's create one
                     {
                         //has user checked subfolders?
-                        bool checkedChilds = false;
-                        checkedChilds = SyncbackApplication.OutlookManager.Root.HasCheckedChilds(SyncbackApplication.OutlookManager.Root.ChildNodes);
+                        bool checkedChilds = SyncbackApplication.OutlookManager.Root.HasCheckedChilds(SyncbackApplication.OutlookManager.Root.ChildNodes);
                         if (!checkedChilds)
                         {
                             throw new Exception("No folder is selected. Please select at least one folder before synchronizing.");

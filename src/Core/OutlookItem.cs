@@ -283,7 +283,7 @@ namespace OutlookSyncback.Core
 						break;
 				}
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
 				// Any missing field or failed cast ends up here. The subject then keeps whatever
 				// value it had before.

@@ -163,8 +163,7 @@ namespace OutlookSyncback.Core
             set 
             {
                 _processedFolder = value;
-                EventArgs e = new EventArgs();
-                OnCurrentFolderChanged(e);
+                OnCurrentFolderChanged(new EventArgs());
             }
         }
 
@@ -175,8 +174,7 @@ namespace OutlookSyncback.Core
             set 
             {
                 _processedItem = value;
-                EventArgs e = new EventArgs();
-                OnCurrentItemChanged(e);
+                OnCurrentItemChanged(new EventArgs());
             }
         }
 
@@ -187,8 +185,7 @@ namespace OutlookSyncback.Core
             set
             {
                 _procItemProgress = value;
-                EventArgs e = new EventArgs();
-                OnCurrentItemProgressChanged(e);
+                OnCurrentItemProgressChanged(new EventArgs());
             }
         }
 
@@ -644,19 +641,11 @@ namespace OutlookSyncback.Core
 
                         string epstUSBData = _destination + _backupName + "\\" + BACKUPENCRYPTEDFILENAME;
                         string newEpstUSBData = epstUSBData + ".new";
-                        Thread.Sleep(1000); ;
+                        Thread.Sleep(1000);
                         _currentProgress = 30;
-                        try
-                        {
-                            // The new file is written beside the old one, which is replaced only
-                            // once the copy has succeeded; a failed copy is reported.
-                            CryptoManager.CopyFile(srcUSBData, newEpstUSBData);
-
-                        }
-                        catch (Exception)
-                        {
-                            throw;
-                        }
+                        // The new file is written beside the old one, which is replaced only once
+                        // the copy has succeeded; a failed copy is reported.
+                        CryptoManager.CopyFile(srcUSBData, newEpstUSBData);
                         if (File.Exists(epstUSBData))
                         {
                             File.Delete(epstUSBData);
@@ -712,14 +701,12 @@ namespace OutlookSyncback.Core
 
                 return _destination + _backupName + "\\" + BACKUPFILENAME;
             }
-            // create new temp file
-            string tempFile = _tmpFilePath;
             // A leftover temporary file is deleted so that the new backup starts empty.
-            File.Delete(tempFile);
+            File.Delete(_tmpFilePath);
             //do not copy the EPST file into the backup dir, because it does not exist.
             _decryptedFileExists = true;
             deleteTemp = true;
-            return tempFile;
+            return _tmpFilePath;
         }
 
         /// <summary>
@@ -802,15 +789,11 @@ namespace OutlookSyncback.Core
             if (!path.EndsWith("\\"))
                 path += "\\";
             path += name;
-            try
-            {
-                // An existing backup set with the same name is replaced. An error stops the run,
-                // so synchronization never continues into a folder that is only partly cleared.
-                if (Directory.Exists(path))
-                    Utils.DeleteDirectory(path, true, null);
-                Directory.CreateDirectory(path);
-            }
-            catch (Exception) { throw; }
+            // An existing backup set with the same name is replaced. An error stops the run, so
+            // synchronization never continues into a folder that is only partly cleared.
+            if (Directory.Exists(path))
+                Utils.DeleteDirectory(path, true, null);
+            Directory.CreateDirectory(path);
 
             _backupName = name;
 

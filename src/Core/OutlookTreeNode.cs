@@ -378,8 +378,7 @@ namespace OutlookSyncback.Core
                             // That gives the checked children a parent to be copied into.
                             if (node.SyncRule == SyncRule.PCInc() || node.SyncRule == SyncRule.None() || node.SyncRule == SyncRule.PCRepl() || node.SyncRule == SyncRule.Both())
                             {
-                                bool hasCheckedChilds = false;
-                                hasCheckedChilds = node.HasCheckedChilds(node.ChildNodes);
+                                bool hasCheckedChilds = node.HasCheckedChilds(node.ChildNodes);
 
                                 if (hasCheckedChilds)
                                 {
@@ -396,8 +395,7 @@ namespace OutlookSyncback.Core
                             // This mirrors the PC case above for a folder missing on the drive.
                             if (node.SyncRule == SyncRule.USBRepl() || node.SyncRule == SyncRule.USBInc() || node.SyncRule == SyncRule.None() || node.SyncRule == SyncRule.Both())
                             {
-                                bool hasCheckedChilds = false;
-                                hasCheckedChilds = node.HasCheckedChilds(node.ChildNodes);
+                                bool hasCheckedChilds = node.HasCheckedChilds(node.ChildNodes);
 
                                 if (hasCheckedChilds)
                                 {
@@ -539,15 +537,8 @@ namespace OutlookSyncback.Core
                 {
                     return;
                 }
-                try
-                {
-                    // A failed query is reported; an empty result would copy every item again.
-                    rs = destination.Items.MAPITable.ExecSQL(sql) as Recordset;
-                }
-                catch (Exception)
-                {
-                    throw;
-                }           
+                // A failed query is reported; an empty result would copy every item again.
+                rs = destination.Items.MAPITable.ExecSQL(sql) as Recordset;
                 while (rs != null && !rs.EOF && !IsOpCancelled)
                 {
                     OutlookItem item = new OutlookItem(rs, destination.StoreID);
@@ -562,14 +553,7 @@ namespace OutlookSyncback.Core
                 {
                     return;
                 }
-                try
-                {
-                    rs2 = source.Items.MAPITable.ExecSQL(sql) as Recordset;
-                }
-                catch (Exception)
-                {
-                    throw;
-                }
+                rs2 = source.Items.MAPITable.ExecSQL(sql) as Recordset;
                 int itemsCount = rs2.RecordCount;
                 // Both-way progress covers two passes: source records first, then the destination
                 // items.

@@ -146,12 +146,11 @@ namespace OutlookSyncback.Forms
 
         private void ShowErrorPane(Exception x)
         {
-            MethodInvoker del;
             // Errors may be raised off the UI thread. Invoke runs this again on the UI thread and
             // blocks the caller until it finishes.
             if (InvokeRequired)
             {
-                Invoke(del = () => ShowErrorPane(x), null);
+                Invoke(new MethodInvoker(() => ShowErrorPane(x)));
                 return;
             }
 
@@ -161,10 +160,9 @@ namespace OutlookSyncback.Forms
         private void ShowInfoPane(string s)
         {
             // Info may also arrive off the UI thread, so it is marshalled the same way.
-            MethodInvoker del;
             if (InvokeRequired)
             {
-                Invoke(del = () => ShowInfoPane(s), null);
+                Invoke(new MethodInvoker(() => ShowInfoPane(s)));
                 return;
             }
 
