@@ -109,11 +109,10 @@ namespace OutlookSyncback.Controls
         #region Event raising monitor
 
         /// <summary>
-        /// Despite the name this counts milliseconds: it is compared with _ticksPassed times the
-        /// timer interval in ms. With the 250 ms interval the estimate is recomputed every 4th
-        /// tick.
+        /// Compared with _ticksPassed times the timer interval in ms. With the 250 ms interval the
+        /// estimate is recomputed every 4th tick.
         /// </summary>
-        private const int _TICKS_PER_SECOND = 1000;
+        private const int _MILLISECONDS_PER_SECOND = 1000;
         private int _ticksPassed;
         /// <summary>
         /// Starts at 1 and is never left at 0, so the division below always has a non-zero divisor.
@@ -185,14 +184,14 @@ namespace OutlookSyncback.Controls
                 panelProgress.Visible = true;
             }
 
-            var messageType = SyncbackApplication.OutlookManager.Progress;
+            var progress = SyncbackApplication.OutlookManager.Progress;
             var stage = SyncbackApplication.OutlookManager.Stage;
 
-            if (messageType != progressBarTotal.Value)
+            if (progress != progressBarTotal.Value)
             {
                 // Progress must lie within the bar's range (default 0 to 100), or the setter
                 // throws ArgumentOutOfRangeException.
-                progressBarTotal.Value = messageType;
+                progressBarTotal.Value = progress;
                 string msg = OutlookManager.Instance.Progress + @"%" + @"  " + stage;
                 // Once the stage reports completing, cancel stays disabled for the rest of the
                 // run.
@@ -209,12 +208,12 @@ namespace OutlookSyncback.Controls
             if (SyncbackApplication.OutlookManager.ShowEstimateTime)
             {
                 _ticksPassed++;
-                if (_ticksPassed * progressTimer.Interval >= _TICKS_PER_SECOND)
+                if (_ticksPassed * progressTimer.Interval >= _MILLISECONDS_PER_SECOND)
                 {
                     int currentCount = OutlookManager.Instance.CurrentProgress;
-                    // ProcItemsIn10Secs holds the count at the last estimate. The estimate is only
+                    // ProcItemsAtLastEstimate holds the count at the last estimate. The estimate is only
                     // redone when the count has moved on since then, otherwise EndTime is kept.
-                    if (OutlookManager.Instance.ProcItemsIn10Secs < currentCount)
+                    if (OutlookManager.Instance.ProcItemsAtLastEstimate < currentCount)
                     {
                         DateTime startTime = OutlookManager.Instance.StartTime;
                         var dt = DateTime.Now.Subtract(startTime);
@@ -235,7 +234,7 @@ namespace OutlookSyncback.Controls
                         // plus 425 s.
                         int estimatedRemainingTime = (OutlookManager.Instance.MaxProgress - currentCount) / averageItemsPerSec;
                         SyncbackApplication.OutlookManager.EndTime = DateTime.Now.AddSeconds(estimatedRemainingTime);
-                        OutlookManager.Instance.ProcItemsIn10Secs = currentCount;
+                        OutlookManager.Instance.ProcItemsAtLastEstimate = currentCount;
                     }
                     _ticksPassed = 0;
                     // The tree model is refreshed about once per second while an estimate is
@@ -847,10 +846,10 @@ namespace OutlookSyncback.Controls
                 return;
             }
 
-            DialogResult div = MessageBox.Show(SyncbackApplication.ApplicationForm, "Once the backup is deleted, all of its data is permanently lost. Are you sure you want to continue?",
+            DialogResult dr = MessageBox.Show(SyncbackApplication.ApplicationForm, "Once the backup is deleted, all of its data is permanently lost. Are you sure you want to continue?",
                                                "Delete backup?",
                                                MessageBoxButtons.YesNo, MessageBoxIcon.Question);
-            if (div != DialogResult.Yes)
+            if (dr != DialogResult.Yes)
             {
                 return;
             }

@@ -105,7 +105,7 @@ namespace OutlookSyncback.Core
             set { _isFullBackup = value; }
         }
 
-        public int ProcItemsIn10Secs { get; set; }
+        public int ProcItemsAtLastEstimate { get; set; }
 
         internal DateTime StartTime
         {
@@ -211,9 +211,9 @@ namespace OutlookSyncback.Core
         }
 
         /// <summary>
-        /// Create new instance of OutlookTreeModel
+        /// Create new instance of OutlookManager
         /// </summary>
-        /// <returns>OutlookTreeModel instance</returns>
+        /// <returns>OutlookManager instance</returns>
         internal static OutlookManager Create(string destination)
         {
             Instance = new OutlookManager(destination);
@@ -227,20 +227,20 @@ namespace OutlookSyncback.Core
         /// </summary>
         internal static OutlookTreeNode CreateTree(RDOSession namespaceMapi)
         {
-            RDOFolder inbox = namespaceMapi.Stores.DefaultStore.IPMRootFolder;
+            RDOFolder rootFolder = namespaceMapi.Stores.DefaultStore.IPMRootFolder;
 
             Instance.CurrentProgress = 0;
             // The progress range here counts only the top-level folders of the mailbox root.
-            Instance.MaxProgress = inbox.Folders.Count;
+            Instance.MaxProgress = rootFolder.Folders.Count;
 
-            OutlookTreeNode root = new OutlookTreeNode(inbox.Name);
+            OutlookTreeNode root = new OutlookTreeNode(rootFolder.Name);
 
-            root.ReadContents(inbox.Folders, true, true);
+            root.ReadContents(rootFolder.Folders, true, true);
 
             // The root folder COM object is released at once rather than being left for the
             // finalizer.
-            Marshal.ReleaseComObject(inbox);
-            inbox = null;
+            Marshal.ReleaseComObject(rootFolder);
+            rootFolder = null;
 
             return root;
         }
@@ -550,7 +550,7 @@ namespace OutlookSyncback.Core
 
             GetApplicationAndNamespace();
 
-            RDOFolder inbox = _namespaceMapi.Stores.DefaultStore.IPMRootFolder;
+            RDOFolder rootFolder = _namespaceMapi.Stores.DefaultStore.IPMRootFolder;
 
             bool deleteTemp;
             string srcUSBData = GetPathToUSBData(out deleteTemp);
@@ -559,11 +559,11 @@ namespace OutlookSyncback.Core
             // A new file means the tree has no USB items yet.
             bool loadFirstTime = !File.Exists(srcUSBData);
             RDOPstStore pst = _namespaceMapi.Stores.AddPSTStore(srcUSBData, 1, BACKUPFILENAME);
-            RDOFolder usbInbox = pst.IPMRootFolder;
+            RDOFolder usbRootFolder = pst.IPMRootFolder;
 
             if (loadFirstTime)
             {
-                _root.LoadBackupItems(usbInbox, false);
+                _root.LoadBackupItems(usbRootFolder, false);
             }
 
             int maxItems = 0;
@@ -592,10 +592,10 @@ namespace OutlookSyncback.Core
 
                 Instance.StartTime = DateTime.Now;
                 Instance.Stage = "Synchronizing...";
-                Instance.ProcItemsIn10Secs = Instance.CurrentProgress;
+                Instance.ProcItemsAtLastEstimate = Instance.CurrentProgress;
                 Instance.ShowEstimateTime = true;
 
-                _root.SynchronizeMapi(inbox, usbInbox, rule);
+                _root.SynchronizeMapi(rootFolder, usbRootFolder, rule);
             }
             catch (OpCancelledException)
             {

@@ -45,7 +45,7 @@ namespace OutlookSyncback.Core
         private int _countUSB = -1;
         /// <summary>
         /// Set directly by sync code and through CheckState. Only checked nodes are copied in
-        /// Synchronize3.
+        /// SynchronizeCheckedNodes.
         /// </summary>
         internal bool _checked = false;
         private SyncRule _syncRule = SyncRule.None();
@@ -148,7 +148,7 @@ namespace OutlookSyncback.Core
                 }
                 else
                 {
-                    Synchronize3(folderMAPI, backupMAPI);
+                    SynchronizeCheckedNodes(folderMAPI, backupMAPI);
                 }
             }
             catch (OpCancelledException ex)
@@ -333,7 +333,7 @@ namespace OutlookSyncback.Core
         /// Walks the node tree alongside the PC and drive folders. Unchecked nodes are only
         /// descended into; checked nodes are copied according to their own rule.
         /// </summary>
-        private void Synchronize3(RDOFolder parentPC, RDOFolder parentUSB)
+        private void SynchronizeCheckedNodes(RDOFolder parentPC, RDOFolder parentUSB)
         {
             //can be null if intersection doesn't exist in any of the folders but was in the list
             if (_childNodes != null)
@@ -411,7 +411,7 @@ namespace OutlookSyncback.Core
                         // children.
                         if (node._checked == false)
                         {
-                            node.Synchronize3(folderPC, folderUSB);
+                            node.SynchronizeCheckedNodes(folderPC, folderUSB);
                         }
                         else
                         {
@@ -472,7 +472,7 @@ namespace OutlookSyncback.Core
                                 }
                                 // Children are synced only after the parent exists on both sides
                                 // where the rule requires it.
-                                node.Synchronize3(folderPC, folderUSB);
+                                node.SynchronizeCheckedNodes(folderPC, folderUSB);
                             }
                             catch (OpCancelledException ex)
                             {
@@ -526,10 +526,8 @@ namespace OutlookSyncback.Core
         {
             if (source != null && destination != null)
             {
-                // Despite the names, sourceItems is filled from destination and destItems from
-                // source. The lookups below depend on this pairing.
-                Dictionary<string, OutlookItem> sourceItems = new Dictionary<string, OutlookItem>();
                 Dictionary<string, OutlookItem> destItems = new Dictionary<string, OutlookItem>();
+                Dictionary<string, OutlookItem> sourceItems = new Dictionary<string, OutlookItem>();
                 OutlookManager.Instance.CurrentProcItemProgress = "0"; 
                 string sql = string.Format(@"SELECT {0} from Folder", AddColumns());
                 Recordset rs = null;
@@ -542,9 +540,9 @@ namespace OutlookSyncback.Core
                 while (rs != null && !rs.EOF && !IsOpCancelled)
                 {
                     OutlookItem item = new OutlookItem(rs, destination.StoreID);
-                    string eName = item.GetName(rs, sourceItems);
+                    string eName = item.GetName(rs, destItems);
                     // Add throws if GetName returns a name that is already a key.
-                    sourceItems.Add(eName, item);
+                    destItems.Add(eName, item);
                     rs.MoveNext();
                 }
 
@@ -559,14 +557,14 @@ namespace OutlookSyncback.Core
                 // items.
                 if (bothWay)
                 {
-                    itemsCount += sourceItems.Count;
+                    itemsCount += destItems.Count;
                 }
                 int itemNumber = 0;
                 while (rs2 != null && !rs2.EOF && !IsOpCancelled)
                 {
                     OutlookItem item = new OutlookItem(rs2, source.StoreID);
-                    string eName = item.GetName(rs2, destItems);
-                    destItems.Add(eName, item);
+                    string eName = item.GetName(rs2, sourceItems);
+                    sourceItems.Add(eName, item);
                     itemNumber += 1;
                     OutlookManager.Instance.CurrentProcessedItem = @"\" + (item.Subject == string.Empty ? @"[Unknown item]" : item.Subject);
                     // Integer progress is capped below 100. For example, item 3 of 10 gives
@@ -575,7 +573,7 @@ namespace OutlookSyncback.Core
                     OutlookManager.Instance.CurrentProgress += 1;
                     // Only items whose name is absent from the other side are copied. Matching
                     // names are treated as the same item and left alone.
-                    if (!sourceItems.ContainsKey(eName))
+                    if (!destItems.ContainsKey(eName))
                     {
                         source.Session.GetMessageFromID(item.EntryID, source.StoreID, null).CopyTo(destination);
                         destItemsCount += 1;
@@ -584,13 +582,13 @@ namespace OutlookSyncback.Core
                 }
                 if (bothWay)
                 {
-                    foreach (OutlookItem item in sourceItems.Values)
+                    foreach (OutlookItem item in destItems.Values)
                     {
                         itemNumber += 1;
                         OutlookManager.Instance.CurrentProcessedItem = @"\" + (item.Subject == string.Empty ? @"[Unknown item]" : item.Subject);
                         OutlookManager.Instance.CurrentProcItemProgress = ((itemNumber * 99) / itemsCount).ToString();
                         OutlookManager.Instance.CurrentProgress += 1;
-                        if (!destItems.ContainsKey(item.Name))
+                        if (!sourceItems.ContainsKey(item.Name))
                         {
                             destination.Session.GetMessageFromID(item.EntryID, destination.StoreID, null).CopyTo(source);
                             srcItemsCount += 1;
