@@ -211,8 +211,8 @@ namespace OutlookSyncback.Controls
                 if (_ticksPassed * progressTimer.Interval >= _MILLISECONDS_PER_SECOND)
                 {
                     int currentCount = OutlookManager.Instance.CurrentProgress;
-                    // ProcItemsAtLastEstimate holds the count at the last estimate. The estimate is only
-                    // redone when the count has moved on since then, otherwise EndTime is kept.
+                    // The estimate is only redone when the count has moved on since the last one,
+                    // otherwise EndTime is kept.
                     if (OutlookManager.Instance.ProcItemsAtLastEstimate < currentCount)
                     {
                         DateTime startTime = OutlookManager.Instance.StartTime;
