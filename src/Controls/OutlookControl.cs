@@ -417,8 +417,8 @@ namespace OutlookSyncback.Controls
         /// </summary>
         private void StartLoadingLocalOutlookTree(object sender, EventArgs e)
         {
-            // Loading happens once per control. Later ParentChanged events, while the tree loads
-            // or after it is built, do nothing.
+            // Loading happens once per control, from its Load event, so the control's window
+            // exists and the finish is marshalled to the UI thread.
             if (!_isLoaded && !_isLoading)
             {
                 _isLoading = true;
@@ -1625,7 +1625,7 @@ namespace OutlookSyncback.Controls
             this.Controls.Add(this.panelProgress);
             this.Name = "OutlookControl";
             this.Size = new Size(843, 524);
-            this.ParentChanged += new EventHandler(this.StartLoadingLocalOutlookTree);
+            this.Load += new EventHandler(this.StartLoadingLocalOutlookTree);
             this.panelProgress.ResumeLayout(false);
             this.panelProgress.PerformLayout();
             this.panel1.ResumeLayout(false);

@@ -26,8 +26,8 @@ namespace OutlookSyncback.Tests
                 Form = SyncbackApplication.ApplicationForm;
                 Form.Show();
                 Tree = Ui.Find<TreeViewAdv>(Form);
-                // The tree loads on a thread of its own, which finishes the page there when the
-                // window has no handle yet; the page is loaded once it sets _isLoaded, its last step.
+                // The tree loads on a thread of its own and finishes the page on the UI thread;
+                // the page is loaded once it sets _isLoaded, its last step.
                 FieldInfo isLoaded = typeof(OutlookControl).GetField("_isLoaded", BindingFlags.NonPublic | BindingFlags.Instance);
                 OutlookControl page = Ui.Find<OutlookControl>(Form);
                 Ui.Pump(() => (bool)isLoaded.GetValue(page));
